@@ -8,7 +8,7 @@ using Microsoft.Win32;
 
 namespace DepartureBoard {
     internal class Settings {
-        private const string KeyPath = @"Software\Minovio Design\Departure Board Screensaver";
+        internal const string KeyPath = @"Software\Minovio Design\Departure Board Screensaver";
 
         public BoardStyle Style = BoardStyle.Airport;
         public string Title = "DEPARTURES";
