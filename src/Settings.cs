@@ -1,9 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Text;
-using System.Security.Cryptography;
-using System.Windows.Forms;
-using System.Web.Script.Serialization;
 using Microsoft.Win32;
 
 namespace DepartureBoard {
